@@ -99,7 +99,7 @@ namespace Kingdee.K3.BD.ServiceHelper
         /// </summary>
         public static Dictionary<string, int> GetBaseDataControlType(Context ctx, List<string> formIds)
         {
-            return formIds.Where(ctx.BaseDataControlTypes.ContainsKey).Distinct().ToDictionary(id => id, id => ctx.BaseDataControlTypes[id]);
+            return formIds.Where(ctx.BaseDataControlTypes.ContainsKey).ToDictionary(id => id, id => ctx.BaseDataControlTypes[id]);
         }
     }
 
