@@ -167,10 +167,6 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
                 return;
             }
 
-            var appearance = listView.BillLayoutInfo.GetFormAppearance();
-
-            _ = appearance.ListMenu;
-
             // Any menu item whose operation is outside this list is hidden; the push item is also
             // renamed to ReNamePushMenu.
             List<long> validOps = new List<long>
@@ -186,10 +182,10 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
             };
 
 
-            var ListMenu = listView.BillLayoutInfo.GetFormAppearance().ListMenu;
+            var listMenu = listView.BillLayoutInfo.GetFormAppearance().ListMenu;
 
 
-            foreach (var barItem in ListMenu.BarItems)
+            foreach (var barItem in listMenu.BarItems)
             {
                 var opid = FormOperation.GetOperationIdByMenuBar(view, barItem);
 
