@@ -99,13 +99,13 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
         {
             // Any non-null FORPUSH turns the mode on; a value outside 1 to 6 still does, but
             // leaves the menu text and target list empty.
-            object objMenu = view.OpenParameter.GetCustomParameter("FORPUSH");
+            object forPush = view.OpenParameter.GetCustomParameter("FORPUSH");
 
-            bool convtFormIds = false;
-            if (objMenu != null)
+            bool isForPush = false;
+            if (forPush != null)
             {
-                convtFormIds = true;
-                switch (Convert.ToInt32(objMenu))
+                isForPush = true;
+                switch (Convert.ToInt32(forPush))
                 {
                     case 1:
                         //即给应付模块直接下推
@@ -157,7 +157,7 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
                         break;
                 }
             }
-            return convtFormIds;
+            return isForPush;
         }
 
         protected void HideMainBarItemForConvert(Kingdee.BOS.Core.DynamicForm.IDynamicFormView view, Kingdee.BOS.Core.List.IListView listView, bool isHide = false)
