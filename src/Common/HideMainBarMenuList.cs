@@ -1,8 +1,10 @@
 using Kingdee.BOS;
+using Kingdee.BOS.Core.BusinessFlow;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.List.PlugIn;
 using Kingdee.BOS.Core.List.PlugIn.Args;
+using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
 using Kingdee.BOS.Resource;
 using Kingdee.BOS.ServiceHelper;
@@ -83,12 +85,12 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
             }
 
         }
-        private List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertBillElement> GetBillsByConvertFormIDs(ShowConvertOpFormEventArgs e)
+        private List<ConvertBillElement> GetBillsByConvertFormIDs(ShowConvertOpFormEventArgs e)
         {
-            List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertBillElement> bills = e.Bills as List<Kingdee.BOS.Core.Metadata.ConvertElement.ConvertBillElement>;
+            List<ConvertBillElement> bills = e.Bills;
             // A null or empty list is returned as it is; otherwise only targets named in
             // ConvertFormList remain.
-            if (!Kingdee.BOS.Util.ObjectUtils.IsNullOrEmpty(bills))
+            if (!ObjectUtils.IsNullOrEmpty(bills))
             {
                 bills = bills.Where(c => ConvertFormList.Contains(c.FormID)).ToList();
             }
@@ -160,7 +162,7 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
             return isForPush;
         }
 
-        protected void HideMainBarItemForConvert(Kingdee.BOS.Core.DynamicForm.IDynamicFormView view, Kingdee.BOS.Core.List.IListView listView, bool isHide = false)
+        protected void HideMainBarItemForConvert(IDynamicFormView view, IListView listView, bool isHide = false)
         {
             if (!isHide)
             {
@@ -209,7 +211,7 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
         {
             // Collects the ids of flows linking the list's form to ShowNodeFOrmID, used to filter
             // records by FBFLowId.
-            Dictionary<Kingdee.BOS.Core.BusinessFlow.FlowElement, List<Kingdee.BOS.Core.BusinessFlow.LineElement>> linkToBFlows =
+            Dictionary<FlowElement, List<LineElement>> linkToBFlows =
                 BusinessFlowServiceHelper.LoadALinkToBFlows(this.Context, this.ListView.OpenParameter.FormId, this.ShowNodeFOrmID);
 
             List<string> flowIds = new List<string>();
