@@ -151,7 +151,7 @@ namespace Kingdee.K3.BD.Business.PlugIn.Common
                 // existing value is otherwise kept.
                 if (result.FAuxpropId > 0)
                 {
-                    billPlugin.View.Model.SetValue(args.AuxpropIdKey, result.FAuxpropId > 0 ? result.FAuxpropId : 0, args.Row);
+                    billPlugin.View.Model.SetValue(args.AuxpropIdKey, result.FAuxpropId, args.Row);
                 }
             }
         }
